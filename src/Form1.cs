@@ -1612,7 +1612,7 @@ namespace MellaVio {
 
 		private void SetTypeConnectPicture() {
 			try {
-				if (typeConnect == TypeConnection.none) {
+				if (typeConnect == TypeConnection.none || typeConnect == TypeConnection.dtmf) {
 					if (posX == 0 && posY == 2) pictureTypeConnect.Image = imageList.Images[13];
 					else pictureTypeConnect.Image = imageList.Images[12];
 					labelTypeConnect.Text = funClass.GVFP("Form1", "FDTMF");
@@ -1759,7 +1759,7 @@ namespace MellaVio {
 			selectAction = SelectAction.none;
 			Cursor.Current = Cursors.WaitCursor;
 			Application.DoEvents();
-			GeneralForm queryForm = new GeneralForm(page, MyTypeForm.manage, funClass.typeMakeCall, this);
+			GeneralForm queryForm = new GeneralForm(page, MyTypeForm.manageCall, funClass.typeMakeCall, this);
 			Cursor.Current = Cursors.Default;
 			queryForm.ShowDialog();
 			RunSelectAction();

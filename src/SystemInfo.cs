@@ -245,7 +245,7 @@ namespace MellaVio
 
 								byte *pBTarg = pB;
 								param.AddressType  = (AddressType)Marshal.ReadInt32((IntPtr)pBTarg);
-								pBTarg			  += Marshal.SizeOf(param.AddressType);
+								pBTarg			  += Marshal.SizeOf((int)param.AddressType);
 								param.Address	    = Marshal.PtrToStringUni((IntPtr)pBTarg);
 							}
 						}
