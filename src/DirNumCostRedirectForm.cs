@@ -1,0 +1,147 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Microsoft.WindowsCE.Forms;
+
+namespace MellaVio
+{
+	/// <summary>
+	/// Asks which personal number to price a call to: picked from the list of the user's
+	/// personal numbers or typed. OK sets form1.sendNumber; Cancel, or any other close, leaves
+	/// it empty.
+	/// </summary>
+	public class DirNumCostRedirectForm : Form
+	{
+		private System.ComponentModel.IContainer components;
+		private MainMenu mainMenu1;
+		private MenuItem menuItem1;
+		private MenuItem menuItem2;
+		private Label label1;
+		private Label labelCaption;
+		private ListBox listNumbers;
+		private NumberTextBoxControl numberText;
+
+		private Form1 form1;
+		private InputPanel inPan;
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.mainMenu1 = new MainMenu();
+			this.menuItem1 = new MenuItem();
+			this.menuItem2 = new MenuItem();
+			this.label1 = new Label();
+			this.labelCaption = new Label();
+			this.listNumbers = new ListBox();
+			this.numberText = new NumberTextBoxControl();
+			this.SuspendLayout();
+			this.mainMenu1.MenuItems.Add(this.menuItem1);
+			this.mainMenu1.MenuItems.Add(this.menuItem2);
+			this.menuItem1.Text = "OK";
+			this.menuItem1.Click += new EventHandler(menuItem1_Click);
+			this.menuItem2.Text = "Cancel";
+			this.menuItem2.Click += new EventHandler(menuItem2_Click);
+			this.labelCaption.Font = new Font("Tahoma", 11f, FontStyle.Bold);
+			this.labelCaption.Location = new Point(3, 0);
+			this.labelCaption.Name = "labelCaption";
+			this.labelCaption.Size = new Size(234, 20);
+			this.labelCaption.Text = "Cost of a call";
+			this.labelCaption.TextAlign = ContentAlignment.TopCenter;
+			this.label1.Font = new Font("Tahoma", 10f, FontStyle.Regular);
+			this.label1.Location = new Point(3, 24);
+			this.label1.Name = "label1";
+			this.label1.Size = new Size(234, 52);
+			this.label1.Text = "Choose the personal number or type it";
+			this.label1.TextAlign = ContentAlignment.TopCenter;
+			this.listNumbers.Font = new Font("Tahoma", 10f, FontStyle.Regular);
+			this.listNumbers.Location = new Point(13, 80);
+			this.listNumbers.Name = "listNumbers";
+			this.listNumbers.Size = new Size(214, 100);
+			this.listNumbers.TabIndex = 1;
+			this.listNumbers.SelectedIndexChanged += new EventHandler(listNumbers_SelectedIndexChanged);
+			this.numberText.Location = new Point(48, 188);
+			this.numberText.Name = "numberText";
+			this.numberText.Size = new Size(150, 40);
+			this.numberText.TabIndex = 2;
+			this.AutoScaleDimensions = new SizeF(96f, 96f);
+			this.AutoScaleMode = AutoScaleMode.Dpi;
+			this.AutoScroll = true;
+			this.ClientSize = new Size(240, 268);
+			this.ControlBox = false;
+			this.Controls.Add(this.numberText);
+			this.Controls.Add(this.listNumbers);
+			this.Controls.Add(this.labelCaption);
+			this.Controls.Add(this.label1);
+			this.Menu = this.mainMenu1;
+			this.Name = "DirNumCostRedirectForm";
+			this.Text = "Belvonia";
+			this.Closed += new EventHandler(DirNumCostRedirectForm_Closed);
+			this.ResumeLayout(false);
+		}
+
+		public DirNumCostRedirectForm(Form1 f1)
+		{
+			this.InitializeComponent();
+			this.form1 = f1;
+			FunctionClass functionClass = this.form1.funClass;
+			this.labelCaption.Text = functionClass.GVFP("DirNumCostRedirect", "caption");
+			this.label1.Text = functionClass.GVFP("DirNumCostRedirect", "label1");
+			this.menuItem2.Text = functionClass.GVFP("All", "_cancel");
+			this.numberText.SetLabelText(functionClass.GVFP("NumbertextBox", "labelInfo"));
+			this.numberText.SetAvalableSymbols(new char[] { '+' });
+			string[] numbers = this.form1.systemInfo.directNumber;
+			if (numbers != null)
+			{
+				for (int i = 0; i < numbers.Length; i++)
+				{
+					if (!string.IsNullOrEmpty(numbers[i]))
+					{
+						this.listNumbers.Items.Add(numbers[i]);
+					}
+				}
+			}
+			// The first number is taken unless the user picks or types another.
+			if (this.listNumbers.Items.Count > 0)
+			{
+				this.listNumbers.SelectedIndex = 0;
+			}
+			this.form1.sendNumber = "";
+			this.listNumbers.Focus();
+			this.inPan = new InputPanel();
+			this.inPan.Enabled = true;
+		}
+
+		private void listNumbers_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (this.listNumbers.SelectedIndex >= 0)
+			{
+				this.numberText.Text = (string)this.listNumbers.SelectedItem;
+			}
+		}
+
+		private void menuItem2_Click(object sender, EventArgs e)
+		{
+			this.form1.sendNumber = "";
+			base.Close();
+		}
+
+		private void menuItem1_Click(object sender, EventArgs e)
+		{
+			this.form1.sendNumber = this.numberText.Text.Trim();
+			base.Close();
+		}
+
+		private void DirNumCostRedirectForm_Closed(object sender, EventArgs e)
+		{
+			this.inPan.Enabled = false;
+		}
+	}
+}

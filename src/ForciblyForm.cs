@@ -1,0 +1,116 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Microsoft.WindowsCE.Forms;
+
+namespace MellaVio
+{
+	/// <summary>
+	/// Asks for the number to call through the service. OK sets form1.sendPhoneCall ('+' is
+	/// allowed); Cancel, or any other close, leaves it empty.
+	/// </summary>
+	public class ForciblyForm : Form
+	{
+		private System.ComponentModel.IContainer components;
+		private MainMenu mainMenu1;
+		private MenuItem menuItem1;
+		private MenuItem menuItem2;
+		private Label label1;
+		private Label labelCaption;
+		private NumberTextBoxControl numberText;
+
+		private Form1 form1;
+		private InputPanel inPan;
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.mainMenu1 = new MainMenu();
+			this.menuItem1 = new MenuItem();
+			this.menuItem2 = new MenuItem();
+			this.label1 = new Label();
+			this.labelCaption = new Label();
+			this.numberText = new NumberTextBoxControl();
+			this.SuspendLayout();
+			this.mainMenu1.MenuItems.Add(this.menuItem1);
+			this.mainMenu1.MenuItems.Add(this.menuItem2);
+			this.menuItem1.Text = "OK";
+			this.menuItem1.Click += new EventHandler(menuItem1_Click);
+			this.menuItem2.Text = "Cancel";
+			this.menuItem2.Click += new EventHandler(menuItem2_Click);
+			this.label1.Font = new Font("Tahoma", 10f, FontStyle.Regular);
+			this.label1.Location = new Point(3, 38);
+			this.label1.Name = "label1";
+			this.label1.Size = new Size(234, 87);
+			this.label1.Text = "Enter the number to call in international form";
+			this.label1.TextAlign = ContentAlignment.TopCenter;
+			this.labelCaption.Font = new Font("Tahoma", 11f, FontStyle.Bold);
+			this.labelCaption.Location = new Point(3, 0);
+			this.labelCaption.Name = "labelCaption";
+			this.labelCaption.Size = new Size(234, 20);
+			this.labelCaption.Text = "Call";
+			this.labelCaption.TextAlign = ContentAlignment.TopCenter;
+			this.numberText.Location = new Point(48, 131);
+			this.numberText.Name = "numberText";
+			this.numberText.Size = new Size(150, 40);
+			this.numberText.TabIndex = 1;
+			this.AutoScaleDimensions = new SizeF(96f, 96f);
+			this.AutoScaleMode = AutoScaleMode.Dpi;
+			this.AutoScroll = true;
+			this.ClientSize = new Size(240, 268);
+			this.ControlBox = false;
+			this.Controls.Add(this.numberText);
+			this.Controls.Add(this.labelCaption);
+			this.Controls.Add(this.label1);
+			this.Menu = this.mainMenu1;
+			this.Name = "ForciblyForm";
+			this.Text = "Belvonia";
+			this.Closed += new EventHandler(ForciblyForm_Closed);
+			this.ResumeLayout(false);
+		}
+
+		/// <summary>
+		/// purpose is the caller's tag ("Call"); the texts are those of the "Forcibly" section.
+		/// </summary>
+		public ForciblyForm(Form1 f1, string purpose)
+		{
+			this.InitializeComponent();
+			this.form1 = f1;
+			FunctionClass functionClass = this.form1.funClass;
+			this.labelCaption.Text = functionClass.GVFP("Forcibly", "caption");
+			this.label1.Text = functionClass.GVFP("Forcibly", "label1");
+			this.menuItem2.Text = functionClass.GVFP("All", "_cancel");
+			this.numberText.SetLabelText(functionClass.GVFP("NumbertextBox", "labelInfo"));
+			this.numberText.SetAvalableSymbols(new char[] { '+' });
+			this.form1.sendPhoneCall = "";
+			this.numberText.Focus();
+			this.inPan = new InputPanel();
+			this.inPan.Enabled = true;
+		}
+
+		private void menuItem2_Click(object sender, EventArgs e)
+		{
+			this.form1.sendPhoneCall = "";
+			base.Close();
+		}
+
+		private void menuItem1_Click(object sender, EventArgs e)
+		{
+			this.form1.sendPhoneCall = this.numberText.Text.Trim();
+			base.Close();
+		}
+
+		private void ForciblyForm_Closed(object sender, EventArgs e)
+		{
+			this.inPan.Enabled = false;
+		}
+	}
+}
