@@ -40,8 +40,8 @@ namespace MellaVio
         string rezTrunc;
 
         Hashtable ht = new Hashtable();
-        string ipHost = "service.example"; 
-        string ip ="203.0.113.10";
+        string ipHost = System.Configuration.ConfigurationManager.AppSettings["ipHost"] ?? "service.example"; 
+        string ip = System.Configuration.ConfigurationManager.AppSettings["ip"] ?? "203.0.113.10";
         int port = 80;
         public GPRSConnectionClass(Form1 f1){
             form1 = f1;
