@@ -78,7 +78,7 @@ namespace MellaVio.Tests
 			if (Form != null) return;
 			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\MellaVioInfo", false);
 			// A service stand-in left by an earlier run would hold the port.
-			Process.Start("pkill", "-f MellaVioService.exe").WaitForExit();
+			Process.Start("pkill", "-f \"^mono .*MellaVioService.exe\"").WaitForExit();
 			Process service = Process.Start(new ProcessStartInfo("mono", "\"" + Environment.GetEnvironmentVariable("MELLAVIO_SERVICE") + "\"") { UseShellExecute = false });
 			EventHandler stop = (s, e) =>
 			{
