@@ -76,7 +76,7 @@ namespace MellaVio
                 try
                 {
                     byte[] data = System.Text.Encoding.ASCII.GetBytes("1");
-                    // The packet goes to the literal address in ip, not to ipHost, and no reply is
+                    // The packet goes to the address set in ip, not to ipHost, and no reply is
                     // read.
                     IPEndPoint ep = new IPEndPoint(IPAddress.Parse(ip), 11000);
                     Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
