@@ -118,17 +118,8 @@ namespace MellaVio
 
 		private void menuItem1_Click(object sender, EventArgs e)
 		{
-			// Days picked the wrong way round are swapped.
-			DateTime start = this.dateStart.Value.Date;
-			DateTime stop = this.dateStop.Value.Date;
-			if (start > stop)
-			{
-				DateTime t = start;
-				start = stop;
-				stop = t;
-			}
-			this.form1.dateStart = start.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
-			this.form1.dateStop = stop.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+			this.form1.dateStart = this.dateStart.Value.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+			this.form1.dateStop = this.dateStop.Value.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
 			base.Close();
 		}
 	}

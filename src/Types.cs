@@ -38,15 +38,15 @@ namespace MellaVio
 	}
 
 	// TAPI values, as in the headers (and NativeTapi's constants).
-	public enum CALL_PRIVILEGE { NONE = 1, MONITOR = 2, OWNER = 4 }
+	public enum CALL_PRIVILEGE { MONITOR = 2, OWNER = 4 }
 
-	public enum DIGIT_MODE { DIGITMODE_PULSE = 1, DIGITMODE_DTMF = 2, DIGITMODE_DTMFEND = 4 }
+	public enum DIGIT_MODE { DIGITMODE_DTMF = 2 }
 
-	public enum LINEINITIALIZEEXOPTION { USEHIDDENWINDOW = 1, USEEVENT = 2, USECOMPLETIONPORT = 3 }
+	public enum LINEINITIALIZEEXOPTION { USEHIDDENWINDOW = 1 }
 
 	public enum TAPIRESULT { SUCCESS = 0 }
 
-	public enum MEDIAMODE { INTERACTIVEVOICE = 4, DATAMODEM = 0x10 }
+	public enum MEDIAMODE { INTERACTIVEVOICE = 4 }
 
 	// SMS_ADDRESS_TYPE of sms.h.
 	public enum AddressType { Unknown, International, National, NetworkSpecific, Subscriber, Alphanumeric, Abbreviated }
