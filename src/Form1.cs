@@ -776,12 +776,17 @@ namespace MellaVio {
 									s += funClass.GVFP("DirNumChangeTarif", "checkBox3");
 								else
 									s += stArr[2];
-								for (int i = 0; i < systemInfo.directNumber.Length; i++) {
-									if (systemInfo.directNumber[i] == stArr[1]) {
-										systemInfo.directNumberTarif[i] = stArr[2];
-										break;
-									}//if
-								}//for
+								try {
+									for (int i = 0; i < systemInfo.directNumber.Length; i++) {
+										if (systemInfo.directNumber[i] == stArr[1]) {
+											systemInfo.directNumberTarif[i] = stArr[2];
+											break;
+										}//if
+									}//for
+								}//try
+								catch {
+									WriteToLog("Ошибка в формате тарифов для прямых номеров");
+								}//catch
 								funClass.ViewMessage(s, TypeMess.info);
 							}//else(+)
 							break;

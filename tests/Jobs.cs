@@ -152,12 +152,12 @@ namespace MellaVio.Tests
 		{
 			Pick(Manage, 0, 1);
 			AddBalanceForm form = App.Dialog<AddBalanceForm>();
-			App.Type(form, "numberCard", "1000200030004000");
-			App.Type(form, "numberPin", "1234");
+			App.Type(form, "numberCard", "1000200030004001");
+			App.Type(form, "numberPin", "2345");
 			App.Menu(form, "menuItem1");
 			string text = App.Box(App.T("Form1", "FaddBalanceInfo1"));
-			Assert.Equal(App.T("Form1", "FaddBalanceInfo1") + "10.00" + App.T("Form1", "FaddBalanceInfo2") + "10.00" + App.T("Form1", "FaddBalanceInfo3"), text);
-			Assert.Contains("TT.on*04211000200030004000*1234", App.ServiceLog());
+			Assert.Equal(App.T("Form1", "FaddBalanceInfo1") + "25.00" + App.T("Form1", "FaddBalanceInfo2") + "25.00" + App.T("Form1", "FaddBalanceInfo3"), text);
+			Assert.Contains("TT.on*04211000200030004001*2345", App.ServiceLog());
 		}
 
 		[Fact]

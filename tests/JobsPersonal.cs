@@ -5,7 +5,8 @@ using Xunit;
 
 namespace MellaVio.Tests
 {
-	/// <summary>The jobs of the Personal numbers tile, over SMS (the type chosen before them).</summary>
+	/// <summary>The jobs of the Personal numbers tile, over SMS (the type chosen before them), then
+	/// a number bought and its tariff changed over GPRS.</summary>
 	public partial class Jobs
 	{
 		const string Number = "44200000001";
@@ -106,6 +107,20 @@ namespace MellaVio.Tests
 			App.Menu(form, "menuItem1");
 			Assert.Equal(App.T("Form1", "FdeleteNumber") + Number + App.T("Form1", "FdeleteNumberOK"), App.Box(App.T("Form1", "FdeleteNumberOK")));
 			Assert.Empty(F.systemInfo.directNumber);
+		}
+
+		[Fact]
+		public void J24t_PersonalNumberBoughtThenTariffOverGprs()
+		{
+			Prefix(1, "4420");
+			App.Box(App.T("Form1", "FconfirmConnect1"), "Yes");
+			string number = App.Box(App.T("Form1", "FaddnumberOK")).Substring(App.T("Form1", "FaddnumberOK").Length);
+			DirNumForm form = ChooseNumber(1, 0);
+			App.Menu(form, "menuItem1");
+			App.Menu(App.Dialog<DirNumChangeTarifForm>(), "menuItem1");
+			Assert.Equal(App.T("Form1", "FchangeNumber") + number + App.T("Form1", "FchangeNumberOK") + App.T("DirNumChangeTarif", "checkBox3"),
+				App.Box(App.T("Form1", "FchangeNumberOK")));
+			Assert.Contains("v_dtmf=1114" + number + "*12&", App.ServiceLog());
 		}
 	}
 }
