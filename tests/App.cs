@@ -32,6 +32,7 @@ namespace MellaVio.Tests
 
 		/// <summary>The one UI thread of the tests: the app and the idle forms live on it.</summary>
 		static Control ui;
+		static Thread uiThread;
 
 		public static T OnUi<T>(Func<T> f)
 		{
@@ -46,7 +47,7 @@ namespace MellaVio.Tests
 		{
 			Control control = null;
 			ManualResetEvent ready = new ManualResetEvent(false);
-			Thread thread = new Thread(() =>
+			Thread thread = uiThread = new Thread(() =>
 			{
 				control = new Control();
 				IntPtr handle = control.Handle;
@@ -85,6 +86,8 @@ namespace MellaVio.Tests
 				// The phone's line thread must not outlive the app's callback.
 				try { Call(Form, "DeinitializeTAPI"); Thread.Sleep(500); } catch { }
 				try { service.Kill(); } catch { }
+				// libgdiplus frees fonts unguarded: the UI thread ends before the unload finalizes them.
+				try { if (uiThread.IsAlive) { ui.BeginInvoke((Action)Application.ExitThread); uiThread.Join(10000); } } catch { }
 			};
 			AppDomain.CurrentDomain.DomainUnload += stop;
 			AppDomain.CurrentDomain.ProcessExit += stop;
