@@ -125,7 +125,7 @@ namespace MellaVio {
 				int i;
 				bool fl = false;
 				for (i = 0; i < systemInfo.smsGateway.Length; i++) {
-					if (rec.Address.IndexOf(systemInfo.smsGateway[i]) != -1) {
+					if (rec.Address.TrimStart('+') == systemInfo.smsGateway[i].TrimStart('+')) {
 						fl = true;
 						break;
 					}//if
@@ -203,7 +203,7 @@ namespace MellaVio {
 							for (int j = 0; j < zap1.Length; j++) {
 								if (zap1[j] != "") zap[1] += zap1[j] + ";";
 							}//for(j)
-							zap[1] = zap[1].Substring(0, zap[1].Length - 1);
+							zap[1] = zap[1].TrimEnd(';');
 						}//for(i)
 						systemInfo.gsmGateway.Add(myArr);
 						systemInfo.SelectGSMGateway();
@@ -235,7 +235,7 @@ namespace MellaVio {
 								for (int j = 0; j < zap1.Length; j++) {
 									if (zap1[j] != "") zap[1] += zap1[j] + ";";
 								}//for(j)
-								zap[1] = zap[1].Substring(0, zap[1].Length - 1);
+								zap[1] = zap[1].TrimEnd(';');
 							}//for(i)
 							myArr = (string[])systemInfo.gsmGateway[pos];
 							for (i = 0; i < udal2.Length; i++) {
@@ -274,7 +274,7 @@ namespace MellaVio {
 								for (int j = 0; j < zap1.Length; j++) {
 									if (zap1[j] != "") zap[1] += zap1[j] + ";";
 								}//for(j)
-								zap[1] = zap[1].Substring(0, zap[1].Length - 1);
+								zap[1] = zap[1].TrimEnd(';');
 								break;
 							}//if
 						}//for(i)

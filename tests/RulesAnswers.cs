@@ -83,10 +83,16 @@ namespace MellaVio.Tests
 			try
 			{
 				Assert.Equal(T("FbalanceInfo1") + "12.50" + T("FbalanceInfo4"), RulesRig.Box(Sms("+10000000001", "TT.on;9;balance;12.50;1.00;0.00")));
+				// A sender that only holds a gateway's number is a stranger.
+				Assert.StartsWith(T("FsystemMess1") + "+9910000000001:", RulesRig.Box(Sms("+9910000000001", "TT.on;9;balance;12.50;1.00;0.00")));
 				Assert.Equal("77x", RulesRig.Box(Sms("+10000000001", "TT.on;8;77;X;U1")));
 				RulesRig.Boxes(Sms("+10000000001", "TT.on;10;+10000000009;+10000000008;u1"));
 				Assert.Equal(new[] { "+10000000009*", "+10000000008*" }, s.gsmGateway.Cast<string[]>().Select(g => g[0] + "*" + g[1]));
 				Assert.Equal(s.defCallNumber, s.callNumber);
+				// A gateway added beside ones without prefixes (as code 10 leaves them).
+				RulesRig.Boxes(Sms("+10000000001", "TT.on;2;+10000000007;250;u1"));
+				Assert.Equal(new[] { "+10000000009", "+10000000008", "+10000000007" }, s.gsmGateway.Cast<string[]>().Select(g => g[0]));
+				Assert.Equal("+10000000007", s.callNumber);
 				RulesRig.Boxes(Sms("+10000000001", "TT.on;12;555;666;777;888;u1; "));
 				Assert.Equal(new[] { "555", "666", "777" }, s.smsGateway);
 				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RulesRig.Key))
