@@ -581,6 +581,7 @@ namespace MellaVio {
 		private void ShowResult(Hashtable rezult) {
 			string str		= "";
 			string queName	= "";
+			DTMFAction lastAction = dtmfAction;
 			try {
 				if (dtmfAction != DTMFAction.techSuppCall && dtmfAction != DTMFAction.makeCall) dtmfAction = DTMFAction.none;
 				if (rezult != null) {
@@ -797,8 +798,8 @@ namespace MellaVio {
 								selTypeFormDegrad.ShowDialog();
 								SetTypeConnectPicture();
 								DeinitializeGPRS();
-								if (dtmfAction == DTMFAction.register) CallRegister();
-								else if (dtmfAction != DTMFAction.none) CallQuery(dtmfAction);
+								if (lastAction == DTMFAction.register) CallRegister();
+								else if (lastAction != DTMFAction.none) CallQuery(lastAction);
 							}//if
 							else
 								funClass.ViewMessage(funClass.GVFP("Form1", "FerrorGPRS"), TypeMess.info);

@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace MellaVio.Tests
@@ -81,6 +83,33 @@ namespace MellaVio.Tests
 			finally
 			{
 				if (kept == null) File.Delete(log); else File.WriteAllText(log, kept);
+			}
+		}
+
+		[Fact]
+		public void ShowResult_UnknownCodeOffersAnotherTypeAndSendsTheRequestAgain()
+		{
+			Form1 f = RulesRig.Form;
+			string to = "+15550000123", outbox = Path.Combine(App.Phone, "sms-out");
+			Func<string[]> sent = () => Directory.Exists(outbox) ? Directory.GetFiles(outbox, "*.sms").Where(p => File.ReadAllText(p).StartsWith(to + "\n")).ToArray() : new string[0];
+			f.typeConnect = TypeConnection.gprs;
+			f.systemInfo.smsNumber = to;
+			f.dtmfAction = DTMFAction.needBalance;
+			try
+			{
+				f.BeginInvoke((Action)(() => App.Call(f, "ShowResult", new Hashtable { { "ER_RESULT", "0" }, { "SMS_TEXT", "TT.on;99;x" } })));
+				App.Box(RulesRig.T("Form1", "FmoveToDTMF"), "Yes", 20);
+				SelectTypeConnectForm select = App.Dialog<SelectTypeConnectForm>(20);
+				select.Invoke((Action)(() => ((RadioButton)App.Field(select, "radioSMS")).Checked = true));
+				App.Menu(select, "menuItem1");
+				App.Until(() => sent().Length > 0, 20, "the request again by SMS");
+				Assert.Contains("TT.on*0300", File.ReadAllText(sent()[0]));
+			}
+			finally
+			{
+				foreach (string p in sent()) File.Delete(p);
+				f.typeConnect = TypeConnection.none;
+				RulesRig.ClearKey();
 			}
 		}
 
