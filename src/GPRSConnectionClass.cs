@@ -239,10 +239,11 @@ namespace MellaVio
                 }
                 form1.WriteToLog("newThread.Abort");
                 // The thread is aborted whether or not it finished. A rezTrunc still "" after 20
-                // seconds is treated like "Error" below.
+                // seconds is treated like "Error" below. Abort does not reach a thread blocked in
+                // native code, so the wait for it is bounded; closing the request below ends it.
                 newThread.Abort();
                 form1.WriteToLog("newThread.Join");
-                newThread.Join ();
+                newThread.Join (1000);
                 form1.WriteToLog("continue");
                 if (rezTrunc != "OK")
                 {
@@ -316,7 +317,7 @@ namespace MellaVio
                     ref dwBufferLength);
                 if (!bRet)
                 {
-                    form1.WriteToLog("InternetGetLastResponseInfo failed: ");
+                    form1.WriteToLog("InternetGetLastResponseInfo failed: " + e);
                     return null;
                 }
                 int ret = Marshal.GetLastWin32Error();
@@ -370,8 +371,10 @@ namespace MellaVio
             // This blocks with no timeout until Connection Manager signals it is ready, and only
             // then sends.
             ManualResetEvent InternetEvent = new ManualResetEvent(false);
-            // Get "Internet Connection is ready" event handle.
-            InternetEvent.Handle = GPRSAPI.ConnMgrApiReadyEvent();
+            // Get "Internet Connection is ready" event handle: it is ours to close, so the event
+            // does not own it, and the event's own handle is closed first.
+            InternetEvent.SafeWaitHandle.Close();
+            InternetEvent.SafeWaitHandle = new Microsoft.Win32.SafeHandles.SafeWaitHandle(GPRSAPI.ConnMgrApiReadyEvent(), false);
             InternetEvent.WaitOne();
             GPRSAPI.CloseHandle(InternetEvent.Handle);
 
