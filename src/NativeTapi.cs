@@ -83,7 +83,7 @@ namespace MellaVio
         public static extern int lineGenerateDigits(IntPtr hCall, int dwDigitMode, string lpszDigits, int dwDuration);
 
         [DllImport("coredll", EntryPoint = "lineMonitorDigits")]
-        public static extern Int64 lineMonitorDigits(IntPtr hCall, int dwDigitMode);
+        public static extern int lineMonitorDigits(IntPtr hCall, int dwDigitMode);
 
         /// <summary>
         /// The call handle from lineMakeCall stays allocated after the call drops. It is released
