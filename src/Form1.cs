@@ -950,9 +950,8 @@ namespace MellaVio {
 					System.IO.StreamWriter cr = fi.CreateText();
 					cr.Close();
 				}//if(exists)
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(funClass.logNamePath, true, Encoding.GetEncoding(1251));
-				sw.WriteLine(DateTime.Now.ToString() + "\r\n" + str + "\r\n\r\n");
-				sw.Close();
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(funClass.logNamePath, true, Encoding.GetEncoding(1251)))
+					sw.WriteLine(DateTime.Now.ToString() + "\r\n" + str + "\r\n\r\n");
 			}//try
 			catch{	//если не получается записать - игнорируем, чтобы не жаловалась память
 			}//catch
@@ -1123,7 +1122,7 @@ namespace MellaVio {
 						WindowsAPI.GetWindowText(wind2, tt, nMaxCount);
 						sss = tt.ToString();
 						if ((sss.Length > 22 && sss.IndexOf("Подключение установлено") != -1) ||
-							(sss.Length > systemInfo.operatorName.Length - 1 && sss.IndexOf(systemInfo.operatorName) != -1) ||
+							(systemInfo.operatorName != "" && sss.Length > systemInfo.operatorName.Length - 1 && sss.IndexOf(systemInfo.operatorName) != -1) ||
 							(sss.Length > 8 && sss.IndexOf("Connected") != -1)){
 							WindowsAPI.SetForegroundWindow(wind);
 							WindowsAPI.SetActiveWindow(wind);

@@ -72,6 +72,7 @@ namespace MellaVio
             regAppSettings = regAppSettings.CreateSubKey(this.registryPath);
             string estonIMSI = "";
             estonIMSI = (string)regAppSettings.GetValue("EstonIMSI", estonIMSI);
+            regAppSettings.Close();
             // A missing or empty EstonIMSI value falls back to the built-in prefix list.
             if (estonIMSI == "")
             {
@@ -321,13 +322,14 @@ namespace MellaVio
         {
             string key = "";
             // Builds a 14-digit code: four-digit year, then month, day, hour, minute and second as
-            // two digits each. DateTime.Now is read anew for each field.
-            key = DateTime.Now.Year.ToString();
-            key += ConvertToTwoDigit(DateTime.Now.Month);
-            key += ConvertToTwoDigit(DateTime.Now.Day);
-            key += ConvertToTwoDigit(DateTime.Now.Hour);
-            key += ConvertToTwoDigit(DateTime.Now.Minute);
-            key += ConvertToTwoDigit(DateTime.Now.Second);
+            // two digits each, all from one reading of the clock.
+            DateTime now = DateTime.Now;
+            key = now.Year.ToString();
+            key += ConvertToTwoDigit(now.Month);
+            key += ConvertToTwoDigit(now.Day);
+            key += ConvertToTwoDigit(now.Hour);
+            key += ConvertToTwoDigit(now.Minute);
+            key += ConvertToTwoDigit(now.Second);
             return key;
         }
 

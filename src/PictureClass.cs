@@ -100,7 +100,10 @@ namespace MellaVio
             if (picBox.Image != null)
                 picBox.Dispose();
             if (text != null)
+            {
+                text.Font.Dispose();
                 text.Dispose();
+            }
         }
     }
 }

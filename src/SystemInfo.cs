@@ -241,7 +241,10 @@ namespace MellaVio
 							{
 								hr = NativeTapi.SmsGetPhoneNumber((IntPtr)pB);
 								if( hr != IntPtr.Zero )
+								{
+									NativeTapi.SimDeinitialize(hSimProvider);
 									return;
+								}
 
 								byte *pBTarg = pB;
 								param.AddressType  = (AddressType)Marshal.ReadInt32((IntPtr)pBTarg);
