@@ -109,6 +109,8 @@ namespace MellaVio.Tests
 			{
 				foreach (string p in sent()) File.Delete(p);
 				f.typeConnect = TypeConnection.none;
+				// Stops the 90-second timer the request started: its message would hold the UI thread.
+				RulesRig.OnUi(() => App.Call(f, "SetLabel", RulesRig.T("Form1", "FIntersept")));
 				RulesRig.ClearKey();
 			}
 		}
