@@ -1156,8 +1156,8 @@ namespace MellaVio {
 
 			int	res;
 			switch(dwMsg) {	//размышляем
-				case 1:
-					if (dwParam1 == 32768) {	//определился номер звонящего
+				case NativeTapi.LINE_CALLINFO:
+					if (dwParam1 == NativeTapi.LINECALLINFOSTATE_CALLERID) {	//определился номер звонящего
 						WriteToLogInvoke("Отловили входящий звонок");
 						if (dtmfAction == DTMFAction.none) {
 							WriteToLogInvoke("Нет заказанных действий. Ничего не делаем");
@@ -1218,9 +1218,9 @@ namespace MellaVio {
 						if (flag && !isConnected) interseptCall = true;
 					}//if(callerid)
 					break;
-				case 2:
+				case NativeTapi.LINE_CALLSTATE:
 					switch(dwParam1) {
-						case 16384:			//вызов закончился
+						case NativeTapi.LINECALLSTATE_DISCONNECTED:			//вызов закончился
 							if (dwParam2 == 32) {
 								WriteToLogInvoke("Перехватили окончание звонка");
 
@@ -1236,7 +1236,7 @@ namespace MellaVio {
 								}//catch
 							}//if
 							break;
-						case 256:			//соединение установлено - передаём данные парно-тональным набором
+						case NativeTapi.LINECALLSTATE_CONNECTED:			//соединение установлено - передаём данные парно-тональным набором
 							if (isConnected) {
 								interseptCall = false;
 								isConnected = false;
@@ -1281,7 +1281,7 @@ namespace MellaVio {
 								if (flag) interseptCall = true;
 							}//if
 							break;
-						case 512:			//набирается исходящий вызов
+						case NativeTapi.LINECALLSTATE_PROCEEDING:			//набирается исходящий вызов
 							if (interseptCall && activeProgram && systemInfo.OwnNumber != "" && !useUSSD 
 									&& funClass.typeMakeCall == TypeMakeCall.auto) {
 								res = 0;
@@ -2417,7 +2417,7 @@ namespace MellaVio {
 			else if (e.KeyCode == Keys.Return) {	//ОК - нажали кнопку вызова действия
 				Action();
 			}//if(cr)
-			else if (e.KeyValue >= 48 && e.KeyValue <= 57 || e.KeyValue == 119 || e.KeyValue == 120) {
+			else if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9 || e.KeyCode == Keys.F8 || e.KeyCode == Keys.F9) {
 				if (!isBlock) {
 					isBlock = true;
 					WindowsAPI.keybd_event((byte)Keys.F3, 0, 0, 0);
