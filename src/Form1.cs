@@ -101,7 +101,7 @@ namespace MellaVio {
 		private IntPtr				callBackPointer;
 		private bool		isConnected		= false;
 		private bool		flag			= false;
-		private string		mes				= "";
+		private string		dtmfDigits		= "";
 
 		public Form1() {
 			InitializeComponent();
@@ -1057,9 +1057,9 @@ namespace MellaVio {
 			if (str.Length > 0 && str[0] == '+') str = str.Substring(1);
 			else if (str.Length > 1 && str[0] == '0' && str[1] == '0') str = str.Substring(2);
 			else if (str.Length > 2 && str[0] == '0' && str[1] == '1' && str[2] == '1') str = str.Substring(3);
-			string hhh1 = "";
-			foreach (char c in str) if (c > (char)47 && c < (char)58) hhh1 += c;
-			return hhh1;
+			string digits = "";
+			foreach (char c in str) if (c > (char)47 && c < (char)58) digits += c;
+			return digits;
 		}//public string TruncateSendPhoneCall(string str)
 
 		private string TruncateSendPhoneCallInvoke(string str) {
@@ -1112,18 +1112,18 @@ namespace MellaVio {
 			IntPtr desk = WindowsAPI.GetDesktopWindow();
 			IntPtr wind = WindowsAPI.GetWindow(desk, 0);
 			while (wind != IntPtr.Zero){
-				System.Text.StringBuilder tt = new System.Text.StringBuilder(nMaxCount);
-				WindowsAPI.GetWindowText(wind, tt, nMaxCount);
-				string sss = tt.ToString();
-				if (sss.Length == 0) {
+				System.Text.StringBuilder windowText = new System.Text.StringBuilder(nMaxCount);
+				WindowsAPI.GetWindowText(wind, windowText, nMaxCount);
+				string title = windowText.ToString();
+				if (title.Length == 0) {
 					IntPtr wind2 = WindowsAPI.GetWindow(wind, 5);
 					while (wind2 != IntPtr.Zero){
-						tt = new System.Text.StringBuilder(nMaxCount);
-						WindowsAPI.GetWindowText(wind2, tt, nMaxCount);
-						sss = tt.ToString();
-						if ((sss.Length > 22 && sss.IndexOf("Подключение установлено") != -1) ||
-							(systemInfo.operatorName != "" && sss.Length > systemInfo.operatorName.Length - 1 && sss.IndexOf(systemInfo.operatorName) != -1) ||
-							(sss.Length > 8 && sss.IndexOf("Connected") != -1)){
+						windowText = new System.Text.StringBuilder(nMaxCount);
+						WindowsAPI.GetWindowText(wind2, windowText, nMaxCount);
+						title = windowText.ToString();
+						if ((title.Length > 22 && title.IndexOf("Подключение установлено") != -1) ||
+							(systemInfo.operatorName != "" && title.Length > systemInfo.operatorName.Length - 1 && title.IndexOf(systemInfo.operatorName) != -1) ||
+							(title.Length > 8 && title.IndexOf("Connected") != -1)){
 							WindowsAPI.SetForegroundWindow(wind);
 							WindowsAPI.SetActiveWindow(wind);
 							return;
@@ -1209,7 +1209,7 @@ namespace MellaVio {
 						}//if(gprs/sms)
 						else {
 							SetLabelInvoke(funClass.GVFP("Form1", "FIntersept"));
-							mes = CreateOutputMessage(dtmfAction);
+							dtmfDigits = CreateOutputMessage(dtmfAction);
 							flag = true;
 							WriteToLogInvoke("Подготовили dtmf для передачи");
 							NativeTapi.lineAnswer(lphCall, null, 0);
@@ -1245,11 +1245,11 @@ namespace MellaVio {
 								ViewInfoInvoke(funClass.GVFP("Form1", "FsendingQuery"), Cursors.Default, 0);
 								Thread.Sleep(2000);
 								int j = 0;
-								for (int i = 0; i < mes.Length; i++) {
-									string mes1 = "" + mes[i];
-									res = NativeTapi.lineGenerateDigits(lphCall, (int)DIGIT_MODE.DIGITMODE_DTMF, mes1, 0);
+								for (int i = 0; i < dtmfDigits.Length; i++) {
+									string digit = "" + dtmfDigits[i];
+									res = NativeTapi.lineGenerateDigits(lphCall, (int)DIGIT_MODE.DIGITMODE_DTMF, digit, 0);
 									if(res<0){
-										string s = "Ошибка при передаче символа " + mes1 + " позиция " + i + " код ошибки: 0x" + res.ToString("X");
+										string s = "Ошибка при передаче символа " + digit + " позиция " + i + " код ошибки: 0x" + res.ToString("X");
 										WriteToLogInvoke(s);
 										if(j < 2){
 											i--;
@@ -1258,14 +1258,14 @@ namespace MellaVio {
 										else j = 0;
 									}//if
 									else{
-										if (mes1 == "0") Thread.Sleep(600);
+										if (digit == "0") Thread.Sleep(600);
 										else Thread.Sleep(300);
 										j = 0;
 									}//else
 								}//for
-								WriteToLogInvoke("Передали dtmf: " + mes);
+								WriteToLogInvoke("Передали dtmf: " + dtmfDigits);
 								dtmfAction = DTMFAction.none;
-								if (!mes.StartsWith("0022") && !mes.StartsWith("0055")) {
+								if (!dtmfDigits.StartsWith("0022") && !dtmfDigits.StartsWith("0055")) {
 									Thread.Sleep(3000);
 									NativeTapi.lineDrop(lphCall, null, 0);
 									WriteToLogInvoke("Завершили соединение");
@@ -1277,14 +1277,13 @@ namespace MellaVio {
 									Application.DoEvents();
 									ActiveCallInfoWindowInvoke();
 								}//else
-								mes = "";
+								dtmfDigits = "";
 								if (flag) interseptCall = true;
 							}//if
 							break;
 						case NativeTapi.LINECALLSTATE_PROCEEDING:			//набирается исходящий вызов
 							if (interseptCall && activeProgram && systemInfo.OwnNumber != "" && !useUSSD 
 									&& funClass.typeMakeCall == TypeMakeCall.auto) {
-								res = 0;
 								lphCall = (IntPtr)hDevice;
 								res = NativeTapi.lineSetCallPrivilege(lphCall, (int)CALL_PRIVILEGE.OWNER);
 								if (res < 0) WriteToLogInvoke("lineSetCallPrivilege вернул 0x" + res.ToString("X"));
@@ -1295,13 +1294,12 @@ namespace MellaVio {
 								for (int i = 0; i < s2.Length; i++) buf2[i] = s2[i];
 								res = NativeTapi.lineGetCallInfo(lphCall, buf2);
 								if (res != 0) break;
-								int otherLen = BitConverter.ToInt32(buf2, 132);//длина информации о номере
-								int chaOff = BitConverter.ToInt32(buf2, 136);//смещение информации о номере от начала структуры
-								sendPhoneCall = System.Text.Encoding.Unicode.GetString(buf2, (int)chaOff, (int)otherLen);
+								int calledLen = BitConverter.ToInt32(buf2, 132);//длина информации о номере
+								int calledOff = BitConverter.ToInt32(buf2, 136);//смещение информации о номере от начала структуры
+								sendPhoneCall = System.Text.Encoding.Unicode.GetString(buf2, calledOff, calledLen);
 								if(sendPhoneCall.Length > 0) sendPhoneCall = sendPhoneCall.Substring(0, sendPhoneCall.IndexOf('\0'));
 
-								bool interseptt = IsInterseptInvoke(sendPhoneCall, systemInfo.OwnNumber);
-								if(!interseptt){
+								if(!IsInterseptInvoke(sendPhoneCall, systemInfo.OwnNumber)){
 									if (sendPhoneCall != "") WriteToLogInvoke("Не перехватываем этот вызов: " + sendPhoneCall);
 									break;
 								}//if
@@ -1337,8 +1335,8 @@ namespace MellaVio {
 							break;
 						case GPRSAction.setting:
 							WriteToLog("Выбрана ручная настройка GPRS");
-							RegisterGPRSForm registerGPRSForma = new RegisterGPRSForm(this, gprsConn);
-							registerGPRSForma.ShowDialog();
+							RegisterGPRSForm registerGPRSForm = new RegisterGPRSForm(this, gprsConn);
+							registerGPRSForm.ShowDialog();
 							if (isRegisterGPRS) {
 								timer3.Enabled = false;
 								ViewPause(60);	//дадим минуту на завершение соединения
@@ -1477,14 +1475,14 @@ namespace MellaVio {
 					systemInfo.operatorName = "EvveNo";
 				}//if(sim)
 				else systemInfo.GetOperatorName(hLine);
-				string hhh = "";
+				string regValue = "";
 				Microsoft.Win32.RegistryKey _rKey;
 				string RegVers;
 				try {
 					//читаем версию программы чтобы сравнить с текущей
 					_rKey = Microsoft.Win32.Registry.CurrentUser;
 					_rKey = _rKey.CreateSubKey(funClass.registryPath);
-					RegVers = (string)_rKey.GetValue("VersNum", hhh);
+					RegVers = (string)_rKey.GetValue("VersNum", regValue);
 				}//try
 				catch {
 					systemInfo.IMSI = "";
@@ -1495,24 +1493,24 @@ namespace MellaVio {
 				_rKey = Microsoft.Win32.Registry.CurrentUser;
 				_rKey = _rKey.CreateSubKey(funClass.registryPath);
 				if(!useUSSD){
-					hhh = "";
-					hhh = (string)_rKey.GetValue("typeConnect", hhh);
-					if(hhh == "gprs") typeConnect = TypeConnection.gprs;
-					else if(hhh == "sms") typeConnect = TypeConnection.sms;
+					regValue = "";
+					regValue = (string)_rKey.GetValue("typeConnect", regValue);
+					if(regValue == "gprs") typeConnect = TypeConnection.gprs;
+					else if(regValue == "sms") typeConnect = TypeConnection.sms;
 					else typeConnect = TypeConnection.dtmf;
 				}//if(!useUSSD)
 				if(writeLog){
-					hhh	= "";
-					hhh = (string)_rKey.GetValue("writeLog", hhh);
-					if (hhh == "False") writeLog = false;
+					regValue	= "";
+					regValue = (string)_rKey.GetValue("writeLog", regValue);
+					if (regValue == "False") writeLog = false;
 					else writeLog = true;
 				}//if(writeLog)
-				hhh	= "";
-				hhh = (string)_rKey.GetValue("activeProgram", hhh);
-				if (hhh == "false") activeProgram = false;
+				regValue	= "";
+				regValue = (string)_rKey.GetValue("activeProgram", regValue);
+				if (regValue == "false") activeProgram = false;
 				else activeProgram = true;
-				hhh = "";
-				tempEMail = (string)_rKey.GetValue("tempEMail", hhh);
+				regValue = "";
+				tempEMail = (string)_rKey.GetValue("tempEMail", regValue);
 				if (tempEMail == null) tempEMail = "";
 				if (RegVers == label8.Text) {	//версии-то совпадают и это замечательно
 					systemInfo.GetSmsGateway(funClass.registryPath, false);
@@ -1710,8 +1708,8 @@ namespace MellaVio {
 				return;
 			}//if
 			if (systemInfo.eMail == "" && tempEMail == "") {                   //запросим email адрес
-				EMailForm gprf2 = new EMailForm(this, "");
-				gprf2.ShowDialog();
+				EMailForm eMailForm = new EMailForm(this, "");
+				eMailForm.ShowDialog();
 			}//if
 			gprsConn = new GPRSConnectionClass(this);
 			if (systemInfo.IMSI != systemInfo.RegIMSI) typeConnect = TypeConnection.none;
@@ -1824,13 +1822,13 @@ namespace MellaVio {
 				funClass.ViewMessage(funClass.GVFP("Form1", "FactionInpossible2"), TypeMess.error);
 				return;
 			}//if(overrided)
-			TypeConnection tt = typeConnect;
+			TypeConnection previousType = typeConnect;
 			SelectTypeConnectForm dForm = new SelectTypeConnectForm(this, true);
 			dForm.ShowDialog();
-			if(typeConnect == tt) return;
+			if(typeConnect == previousType) return;
 			if (typeConnect != TypeConnection.gprs) DeinitializeGPRS();
 			else if (!InitializeGPRS()) {
-				typeConnect = tt;
+				typeConnect = previousType;
 				DeinitializeGPRS();
 			}//else if
 			SetTypeConnectPicture();
