@@ -127,7 +127,7 @@ namespace MellaVio
                     // Conversion can lengthen the text, since one letter may become two or three.
                     // The method returns after converting, so the user must press OK again and the
                     // 160-character check then runs on the Latin text.
-                    textSMS = RuusionToLatin(textSMS);
+                    textSMS = RussianToLatin(textSMS);
                     smsText.Text = "";
                     for (int i = 0; i < textSMS.Length; i++)
                     {
@@ -210,7 +210,7 @@ namespace MellaVio
         /// listed, including capital Ъ and Ь, is passed through unchanged and left for the caller
         /// to strip.
         /// </summary>
-        private string RuusionToLatin(string text)
+        private string RussianToLatin(string text)
         {
             string newRezult = "";
             foreach (char simbol in text)

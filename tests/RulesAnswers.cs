@@ -122,7 +122,7 @@ namespace MellaVio.Tests
 			const string good = "+44207123456", shortToo = "+4420712345 +44207123456";
 			try
 			{
-				Assert.Equal("Cshuka csh\"'ЪЬ!", App.Call(form, "RuusionToLatin", "Щука щъьЪЬ!"));
+				Assert.Equal("Cshuka csh\"'ЪЬ!", App.Call(form, "RussianToLatin", "Щука щъьЪЬ!"));
 				Assert.Equal(new[] { RulesRig.T("InsertTextSMS", "notNumbers") }, ok("", "hi", box));
 				Assert.Equal(new[] { RulesRig.T("InsertTextSMS", "notSMS") }, ok(good, "", box));
 				Assert.Equal(new[] { RulesRig.T("InsertTextSMS", "notNumbersToSend") }, ok("- +", "hi", box));
