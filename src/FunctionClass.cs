@@ -138,13 +138,13 @@ namespace MellaVio
         /// section is searched. A value may itself contain '=', since only the first one splits.
         /// Example: "Form1", "FsmsSendOK=Sent", so GVFP("Form1","fsmssendok") gives "Sent".
         /// </summary>
-        public string GVFP(string parth, string param)
+        public string GVFP(string section, string key)
         {
             try
             {
                 for (int i = 0; i < this.selectLang.Length; i++)
                 {
-                    if (this.selectLang[i].ToLower() == parth.ToLower())
+                    if (this.selectLang[i].ToLower() == section.ToLower())
                     {
                         i++;
                         //Найдено имя формы
@@ -152,7 +152,7 @@ namespace MellaVio
                         while (indf != -1)
                         {
                             //Поиск параметра
-                            if (param.ToLower() == this.selectLang[i].Substring(0, indf).ToLower())
+                            if (key.ToLower() == this.selectLang[i].Substring(0, indf).ToLower())
                             {
                                 if (indf + 1 < this.selectLang[i].Length)
                                 {
@@ -276,8 +276,6 @@ namespace MellaVio
             this.form1.WriteToLog("Сохранение параметров");
             RegistryKey regAppSettings = Registry.CurrentUser;
             regAppSettings = regAppSettings.CreateSubKey(this.registryPath);
-            TypeConnection connMedh = this.form1.typeConnect;
-            bool writeLog = this.form1.writeLog;
             regAppSettings.SetValue("activeProgram", this.form1.activeProgram);
             if (this.form1.curLanguage == Language.english)
             {
@@ -287,13 +285,12 @@ namespace MellaVio
             {
                 regAppSettings.SetValue("curLanguage", "russian");
             }
-            regAppSettings.SetValue("typeConnect", connMedh.ToString());
-            regAppSettings.SetValue("writeLog", writeLog.ToString());
+            regAppSettings.SetValue("typeConnect", this.form1.typeConnect.ToString());
+            regAppSettings.SetValue("writeLog", this.form1.writeLog.ToString());
             regAppSettings.SetValue("tempEMail", this.form1.tempEMail);
             regAppSettings.SetValue("VersNum", versText);
             regAppSettings.Close();
-            SystemInfo sysInfo = this.form1.systemInfo;
-            sysInfo.SaveParameters(this.registryPath);
+            this.form1.systemInfo.SaveParameters(this.registryPath);
         }
 
         /// <summary>
@@ -507,8 +504,7 @@ namespace MellaVio
                     data[1] = data[1].Substring(3);
                 }
                 this.ViewMessage(this.GVFP("Form1", "FredirectionInfo") + data[1], TypeMess.info);
-                SystemInfo sInfo = this.form1.systemInfo;
-                sInfo.redirectNumber = data[1];
+                this.form1.systemInfo.redirectNumber = data[1];
                 this.form1.sendRedirectNumber = "";
 
             }
@@ -530,7 +526,6 @@ namespace MellaVio
             string curError = this.GVFP("ErrorCode", data[0]);
             if (curError == "")
             {
-                curError = "";
                 for (int i = 0; i < data.Length; i++)
                 {
                     curError += data[i];
