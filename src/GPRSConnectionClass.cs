@@ -11,7 +11,7 @@ namespace MellaVio
 {
     /// <summary>
     /// Sends requests to the service over GPRS through WinInet and reads the reply's key=value
-    /// lines. Connection Manager handles are kept in ht, keyed by the URL built in Setup.
+    /// lines. Connection Manager handles are kept in connections, keyed by the URL built in Setup.
     /// </summary>
     public  class GPRSConnectionClass 
     {
@@ -37,9 +37,9 @@ namespace MellaVio
         FunctionClass funClass;
         string protocol;
         IntPtr hRequest;
-        string rezTrunc;
+        string sendResult;
 
-        Hashtable ht = new Hashtable();
+        Hashtable connections = new Hashtable();
         string ipHost = System.Configuration.ConfigurationManager.AppSettings["ipHost"] ?? "service.example"; 
         string ip = System.Configuration.ConfigurationManager.AppSettings["ip"] ?? "203.0.113.10";
         int port = 80;
@@ -125,20 +125,20 @@ namespace MellaVio
             return query;
         }
         /// <summary>
-        /// This runs on a worker thread and sets rezTrunc to "OK" or "Error". Until then rezTrunc
+        /// This runs on a worker thread and sets sendResult to "OK" or "Error". Until then sendResult
         /// stays "" so the polling loop in Send can tell the call is still pending.
         /// </summary>
-        private void TruncSendRequest()
+        private void SendRequest()
         {
             bool bRet ;
             bRet = GPRSAPI.HttpSendRequest(hRequest, null, 0, null, 0);
             if (!bRet)
             {
-                rezTrunc = "Error";
+                sendResult = "Error";
             }
             else
             {
-                rezTrunc = "OK";
+                sendResult = "OK";
             }
         }
         /// <summary>
@@ -198,11 +198,11 @@ namespace MellaVio
                 query = Uri.EscapeUriString(query);//кодируем строку в URLEncoded
 
                 // OpenConnect.
-                uint typesC = 0;
+                uint requestFlags = 0;
                 // INTERNET_FLAG_SECURE is added only for port 443.
                 if (port == 443)
                 {
-                    typesC = INTERNET_FLAG_SECURE;
+                    requestFlags = INTERNET_FLAG_SECURE;
                 }
                 hRequest = GPRSAPI.HttpOpenRequest(
                     hInternet,
@@ -211,7 +211,7 @@ namespace MellaVio
                     "HTTP/1.1",
                     null,
                     null,
-                    typesC,
+                    requestFlags,
                     0);
                 if (hRequest == IntPtr.Zero)
                 {
@@ -220,32 +220,32 @@ namespace MellaVio
                 }
 
                 // Send the request.
-                rezTrunc = "";
+                sendResult = "";
                 // The send runs on its own thread so the UI can keep pumping messages through
                 // DoEvents while it waits.
-                Thread newThread = new Thread(new ThreadStart(TruncSendRequest));
+                Thread newThread = new Thread(new ThreadStart(SendRequest));
                 newThread.Start();
                 form1.WriteToLog("newThread.Start");
                 // It polls once a second for at most 20 seconds and stops early as soon as
-                // rezTrunc is set.
+                // sendResult is set.
                 for (int i = 0; i < 20; i++)
                 {
                     System.Threading.Thread.Sleep(1000);
                     Application.DoEvents();
-                    if (rezTrunc != "")
+                    if (sendResult != "")
                     {
                         break;
                     }
                 }
                 form1.WriteToLog("newThread.Abort");
-                // The thread is aborted whether or not it finished. A rezTrunc still "" after 20
+                // The thread is aborted whether or not it finished. A sendResult still "" after 20
                 // seconds is treated like "Error" below. Abort does not reach a thread blocked in
                 // native code, so the wait for it is bounded; closing the request below ends it.
                 newThread.Abort();
                 form1.WriteToLog("newThread.Join");
                 newThread.Join (1000);
                 form1.WriteToLog("continue");
-                if (rezTrunc != "OK")
+                if (sendResult != "OK")
                 {
                     form1.WriteToLog("HttpSendRequest failed");
                     return null;
@@ -254,21 +254,21 @@ namespace MellaVio
                 // 31999 bytes, is all that gets parsed.
                 int dwBufferLength = 32000;
                 byte[] buf = new byte[dwBufferLength];
-                int readedFors;
+                int bytesRead;
                 bool bRetRead;
                 bRetRead = GPRSAPI.InternetReadFile(
                     hRequest,
                     buf,
                     dwBufferLength - 1,
-                    out readedFors);
+                    out bytesRead);
                 if (!bRetRead)
                 {
                     form1.WriteToLog("InternetReadFile failed");
                     return null;
                 }
-                if(readedFors > dwBufferLength - 1)readedFors = dwBufferLength - 1;
+                if(bytesRead > dwBufferLength - 1)bytesRead = dwBufferLength - 1;
                 // The reply is decoded as code page 1251.
-                string sBuffer = System.Text.Encoding.GetEncoding(1251).GetString(buf, 0, readedFors);
+                string sBuffer = System.Text.Encoding.GetEncoding(1251).GetString(buf, 0, bytesRead);
                 string[] strPage = sBuffer.Split('\n');
                 bool visible = false;
                 // Lines up to and including the one containing <body> are skipped. After that,
@@ -435,7 +435,7 @@ namespace MellaVio
             IntPtr hConnection = IntPtr.Zero;
             uint status = 0;
 
-            if (ht[urlStr] != null)
+            if (connections[urlStr] != null)
             {
                 return true;
             }
@@ -465,7 +465,7 @@ namespace MellaVio
                 return false;
             }
             // The handle is stored so Release can free it later.
-            ht[urlStr] = hConnection;
+            connections[urlStr] = hConnection;
             //сделаем запрос, может потребоваться 20 секунд на отправку запроса
             if (Send(CreateQuery(DTMFAction.needBalance, ownNumber, login)) != null)
             {
@@ -493,11 +493,11 @@ namespace MellaVio
         {
             bool res = true;
             IntPtr hConnection = IntPtr.Zero;
-            if (ht[urlStr] == null)
+            if (connections[urlStr] == null)
             {
                 return true;
             }
-            hConnection = (IntPtr)ht[urlStr];
+            hConnection = (IntPtr)connections[urlStr];
             if (GPRSAPI.ConnMgrReleaseConnection(hConnection, 1) != 0)
             {
                 res = false;
@@ -505,7 +505,7 @@ namespace MellaVio
             GPRSAPI.CloseHandle(hConnection);
             if (removeNode)
             {
-                ht.Remove(urlStr);
+                connections.Remove(urlStr);
             }
             return res;
 
@@ -514,11 +514,11 @@ namespace MellaVio
         {
             // removeNode is false because removing entries while enumerating a Hashtable
             // invalidates the enumerator. The table is cleared afterwards instead.
-            foreach (System.Collections.DictionaryEntry node in ht)
+            foreach (System.Collections.DictionaryEntry node in connections)
             {
                 Release((string)node.Key, false);
             }
-            ht.Clear();
+            connections.Clear();
         }
 
 
