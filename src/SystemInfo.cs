@@ -72,12 +72,12 @@ namespace MellaVio
 		public void GetOperatorName(IntPtr hLine)
 		{
 			operatorName	= operatorNumber = "";
-			byte[] carrarr	= new byte[12+64+32+32];
-			BitConverter.GetBytes(-1).CopyTo(carrarr , 0);
+			byte[] operatorBuffer	= new byte[12+64+32+32];
+			BitConverter.GetBytes(-1).CopyTo(operatorBuffer , 0);
 			int res;
 			try
 			{
-				res						= NativeTapi.lineGetCurrentOperator(hLine, carrarr); 
+				res						= NativeTapi.lineGetCurrentOperator(hLine, operatorBuffer); 
 				if(res < 0)
 				{
 					return;
@@ -87,13 +87,13 @@ namespace MellaVio
 			{
 				return;
 			}
-			operatorName	= System.Text.Encoding.Unicode.GetString(carrarr , 12 , 64);
+			operatorName	= System.Text.Encoding.Unicode.GetString(operatorBuffer , 12 , 64);
 			int indexEos	= operatorName.IndexOf('\x0000' );
 			if(indexEos > -1)
 			{
 				operatorName	= operatorName.Substring(0 , indexEos);
 			}
-			operatorNumber	= System.Text.Encoding.Unicode.GetString(carrarr , 108 , 32);
+			operatorNumber	= System.Text.Encoding.Unicode.GetString(operatorBuffer , 108 , 32);
 			indexEos		= operatorNumber.IndexOf('\x0000' );
 			if(indexEos > -1)
 			{
@@ -189,31 +189,26 @@ namespace MellaVio
 			{
 				RegIMSI = "";
 			}
-			defParam = "";
 			OwnNumber = (string)currentUser.GetValue("OwnNumber", defParam);
 			if(OwnNumber == null)
 			{
 				OwnNumber = "";
 			}
-			defParam = "";
 			login = (string)currentUser.GetValue("login", defParam);
 			if(login == null)
 			{
 				login = "";
 			}
-			defParam = "";
 			password = (string)currentUser.GetValue("password", defParam);
 			if(password == null)
 			{
 				password = "";
 			}
-			defParam = "";
 			redirectNumber = (string)currentUser.GetValue("redirectNumber", defParam);
 			if(redirectNumber == null)
 			{
 				redirectNumber = "";
 			}
-			defParam = "";
 			eMail = (string)currentUser.GetValue("EMail", defParam);
 			if(eMail == null)
 			{
@@ -301,12 +296,12 @@ namespace MellaVio
 		{
 			Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
 			currentUser						= currentUser.CreateSubKey(registryPath);
-			string strDNGatewaye			= "";
+			string strDNGateway			= "";
 			this.directNumber				= new string[0];
-			strDNGatewaye					= (string)currentUser.GetValue("directNumber", strDNGatewaye);
-			if(strDNGatewaye != "" && strDNGatewaye != null)
+			strDNGateway					= (string)currentUser.GetValue("directNumber", strDNGateway);
+			if(strDNGateway != "" && strDNGateway != null)
 			{
-				string[] gateway	= strDNGatewaye.Split('#');
+				string[] gateway	= strDNGateway.Split('#');
 				if(gateway.Length <= this.MaxCountDirectNumbers)
 				{
 					directNumber = new string[gateway.Length];
