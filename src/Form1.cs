@@ -123,14 +123,14 @@ namespace MellaVio {
 				string text = mes.Body.ToLower();
 				Recipient rec = mes.From;
 				int i;
-				bool fl = false;
+				bool fromGateway = false;
 				for (i = 0; i < systemInfo.smsGateway.Length; i++) {
 					if (rec.Address.TrimStart('+') == systemInfo.smsGateway[i].TrimStart('+')) {
-						fl = true;
+						fromGateway = true;
 						break;
 					}//if
 				}//for
-				if (!fl) {
+				if (!fromGateway) {
 					if (mayActiveForm) this.Activate();
 					VibratorInvoke();
 					WriteToLogInvoke(funClass.GVFP("Form1", "FsystemMess1") + 
@@ -1075,12 +1075,12 @@ namespace MellaVio {
 			//при включённом роуминге - интерсептить любой вызов
 			if (funClass.IsRoamingOn()) return true;
 			//при выключенном роуминге - смотрим, нужен ли нам этот вызов
-			bool fl = false;
+			bool international = false;
 			//посмотрим не наш ли это номер
-			if (str.Length > 0 && str[0] == '+') fl = true;
-			else if (str.Length > 1 && str[0] == '0' && str[1] == '0') fl = true;
-			else if (str.Length > 2 && str[0] == '0' && str[1] == '1' && str[2] == '1') fl = true;
-			if (!fl) return fl;	//звонок на городской - не интерсептим
+			if (str.Length > 0 && str[0] == '+') international = true;
+			else if (str.Length > 1 && str[0] == '0' && str[1] == '0') international = true;
+			else if (str.Length > 2 && str[0] == '0' && str[1] == '1' && str[2] == '1') international = true;
+			if (!international) return international;	//звонок на городской - не интерсептим
 			string ownCode = funClass.GetCodeFromNumber(ownNumber);
 			string tCode = funClass.GetCodeFromNumber(str2);
 			if (ownCode == tCode) return false;	//звонок в роуминге - не интерсептим
@@ -1943,7 +1943,7 @@ namespace MellaVio {
 				mess.Attachments.Add(att);
 			}//if
 
-			bool flg = false;
+			bool sent = false;
 			using (OutlookSession session = new OutlookSession()) {
 				try {
 					for (int i = 0; i < session.EmailAccounts.Count; i++) {
@@ -1952,7 +1952,7 @@ namespace MellaVio {
 							MessagingApplication.Synchronize(session.EmailAccounts[i]);
 							session.EmailAccounts[i].Send(mess);
 							MessagingApplication.Synchronize(session.EmailAccounts[i]);
-							flg = true;
+							sent = true;
 							break;
 						}//if
 					}//for
@@ -1961,7 +1961,7 @@ namespace MellaVio {
 					session.Dispose();
 				}//finally
 			}//using
-			if(flg){
+			if(sent){
 				if(mayActiveForm) this.Activate();
 				WriteToLog("Отправили email: " + text + "\r\nадресату(ам): " + to + "\r\nс темой: " + subject + "\r\nattachmentPath=" + attachmentPath);
 				funClass.ViewMessage(funClass.GVFP("Form1", "FemailSendOk"), TypeMess.info);
@@ -1971,7 +1971,7 @@ namespace MellaVio {
 				Service(1);
 			}//else if
 			else funClass.ViewMessage(funClass.GVFP("Form1", "FemailAccauntCreateError"), TypeMess.error);
-			return flg;
+			return sent;
 		}//public bool SendEmail(string text, string subject, string to, string attachmentPath)
 
 		private void SendEMailMessage() {
