@@ -1058,7 +1058,7 @@ namespace MellaVio {
 			else if (str.Length > 1 && str[0] == '0' && str[1] == '0') str = str.Substring(2);
 			else if (str.Length > 2 && str[0] == '0' && str[1] == '1' && str[2] == '1') str = str.Substring(3);
 			string digits = "";
-			foreach (char c in str) if (c > (char)47 && c < (char)58) digits += c;
+			foreach (char c in str) if (c > 47 && c < 58) digits += c;
 			return digits;
 		}//public string TruncateSendPhoneCall(string str)
 
