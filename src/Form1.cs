@@ -1507,7 +1507,7 @@ namespace MellaVio {
 				}//if(writeLog)
 				regValue	= "";
 				regValue = (string)_rKey.GetValue("activeProgram", regValue);
-				if (regValue == "false") activeProgram = false;
+				if (regValue == "False") activeProgram = false;
 				else activeProgram = true;
 				regValue = "";
 				tempEMail = (string)_rKey.GetValue("tempEMail", regValue);

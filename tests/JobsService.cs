@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace MellaVio.Tests
@@ -55,6 +56,11 @@ namespace MellaVio.Tests
 				App.Menu(form, "menuItem1");
 				App.Until(() => F.activeProgram == (radio == "radioOn"), 10, "the state to change");
 				App.Until(() => Label("labelActive") == (F.activeProgram ? App.T("Form1", "FIntersept") : "Stand-in GSM"), 10, "the Active tile");
+				// The choice holds across a restart: saved, then read back by the start's own reading
+				// (which opens the phone's line anew).
+				App.Until(() => (string)Registry.CurrentUser.OpenSubKey(F.funClass.registryPath).GetValue("activeProgram") == (radio == "radioOn").ToString(), 10, "the choice to be saved");
+				App.OnUi(() => { App.Call(F, "DeinitializeTAPI"); return App.Call(F, "GetSystemInfo"); });
+				Assert.Equal(radio == "radioOn", F.activeProgram);
 			}
 		}
 
